@@ -129,17 +129,17 @@ public class GameSequenceManager : MonoBehaviour
             {
                 AudioManager.instance.PlayMusic(gameWinMusic, false);
                 scrollerUI.OpenUp(false, KillMe(string.Empty));
+                currentStage = 1;
                 cameraHolder.DOMoveX(0, 3).SetEase(Ease.InOutCubic);
             }
             yield break;
         }
         else
         {
-            // A loss always restarts from stage 1.
-            currentStage = 1;
-
             cameraHolder.DOMoveX(0, 3).SetEase(Ease.InOutCubic);
             scrollerUI.OpenUp(true, KillMe("..."));
+            // A loss always restarts from stage 1.
+            currentStage = 1;
             AudioManager.instance.PlayMusic(gameOverMusic, false);
             yield return new WaitForSeconds(1f);
 
@@ -167,7 +167,7 @@ public class GameSequenceManager : MonoBehaviour
             sentenceTotal2 += part.ConstructHighlightedSentence();
         }
 
-        // currentStage is still 2 after a stage-2 win; on a loss it was already set back to 1.
+        // currentStage is still 2 whenever stage 2 was reached; it goes back to 1 after this text is built.
         if (currentStage == 2)
         {
             sentenceTotal += "\n\n" + sentenceTotal2;
