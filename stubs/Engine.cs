@@ -59,7 +59,6 @@ namespace UnityEngine
                 }
             }
             DOTween.Update(Time.deltaTime);
-            coroutines.RemoveAll(c => c.stopped || c.owner.destroyed);
             foreach (var coroutine in coroutines.ToList().Where(c => !c.endOfFrame && c.lastFrame != _frame && c.resumeAt <= Time.time))
             {
                 Step(coroutine);
