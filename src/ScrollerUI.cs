@@ -133,8 +133,8 @@ public class ScrollerUI : MonoBehaviour
         _endScreen.blocksRaycasts = false;
 
         GetComponent<CanvasGroup>().DOFade(0, timeToClose);
-        GetComponent<CanvasGroup>().interactable = true;
-        GetComponent<CanvasGroup>().blocksRaycasts = true;
+        GetComponent<CanvasGroup>().interactable = false;
+        GetComponent<CanvasGroup>().blocksRaycasts = false;
 
         yield return new WaitForSeconds(timeToClose);
 
