@@ -128,7 +128,7 @@ public class GameSequenceManager : MonoBehaviour
             else
             {
                 AudioManager.instance.PlayMusic(gameWinMusic, false);
-                scrollerUI.OpenUp(false, KillMe(string.Empty));
+                scrollerUI.OpenUp(false, BuildChoiceText(string.Empty));
                 currentStage = 1;
                 cameraHolder.DOMoveX(0, 3).SetEase(Ease.InOutCubic);
             }
@@ -137,7 +137,7 @@ public class GameSequenceManager : MonoBehaviour
         else
         {
             cameraHolder.DOMoveX(0, 3).SetEase(Ease.InOutCubic);
-            scrollerUI.OpenUp(true, KillMe("..."));
+            scrollerUI.OpenUp(true, BuildChoiceText("..."));
             // A loss always restarts from stage 1.
             currentStage = 1;
             AudioManager.instance.PlayMusic(gameOverMusic, false);
@@ -152,7 +152,7 @@ public class GameSequenceManager : MonoBehaviour
     /// Builds the end-screen text from what was read in each stage; stage 2 is added only if it was
     /// reached.
     /// </summary>
-    private string KillMe(string extraTextAtTheEnd)
+    private string BuildChoiceText(string extraTextAtTheEnd)
     {
         string sentenceTotal = string.Empty;
 
