@@ -156,15 +156,15 @@ public class GameSequenceManager : MonoBehaviour
     {
         string sentenceTotal = string.Empty;
 
-        foreach (var part in _stages[0].sentences)
+        foreach (var sentence in _stages[0].sentences)
         {
-            sentenceTotal += part.ConstructHighlightedSentence();
+            sentenceTotal += sentence.ConstructHighlightedSentence();
         }
 
         string sentenceTotal2 = string.Empty;
-        foreach (var part in _stages[1].sentences)
+        foreach (var sentence in _stages[1].sentences)
         {
-            sentenceTotal2 += part.ConstructHighlightedSentence();
+            sentenceTotal2 += sentence.ConstructHighlightedSentence();
         }
 
         // currentStage is still 2 whenever stage 2 was reached; it goes back to 1 after this text is built.
